@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sage_SA.DataTypes;
-using ObneVik.Model;
 #region Invoice Payment
 namespace Selrevik.Sage50CanadaSync
 {
@@ -61,6 +59,37 @@ namespace Selrevik.Sage50CanadaSync
         public bool value3_bool { get; set; }
     }
     #endregion
+    #region Client
+    public class Area_View
+    {
+        public string _warning { get; set; }
+        public int? page_no { get; set; }
+        public int? page_size { get; set; }
+        public int record_count { get; set; }
+        public List<Area> clients { get; set; }
+    }
+
+    public class Area
+    {
+        public string _warning { get; set; }
+        public int? id { get; set; }
+        public string name { get; set; }
+        public string accountsid { get; set; }
+        public int? toplevel_id { get; set; }
+        public string toplevel_name { get; set; }
+        public string accountsemailaddress { get; set; }
+        public AddressStore newclient_delivery_address { get; set; }
+    }
+
+    public class AddressStore
+    {
+        public string line1 { get; set; }
+        public string line2 { get; set; }
+        public string line3 { get; set; }
+        public string line4 { get; set; }
+        public string postcode { get; set; }
+    }
+    #endregion
     #region Site
     public class Site_View
     {
@@ -96,6 +125,14 @@ namespace Selrevik.Sage50CanadaSync
         public int record_count { get; set; }
         public List<Tax> taxes { get; set; }
     }
+
+    public class Tax
+    {
+        public string _warning { get; set; }
+        public int? id { get; set; }
+        public string code { get; set; }
+        public double value { get; set; }
+    }
     #endregion
     #region AssetGroup
     public class AsssetGroup_View
@@ -128,6 +165,22 @@ namespace Selrevik.Sage50CanadaSync
         /// InvoiceDetail.
         /// </summary>
         public List<Item> items { get; set; }
+    }
+
+    public class InvoiceDetail
+    {
+        public bool isgroupdesc { get; set; }
+        public int _itemid { get; set; }
+        public string nominal_code { get; set; }
+        public string item_code { get; set; }
+        public string item_shortdescription { get; set; }
+        public string item_longdescription { get; set; }
+        public string comment_1 { get; set; }
+        public double qty_order { get; set; }
+        public double unit_price { get; set; }
+        public double net_amount { get; set; }
+        public string tax_code { get; set; }
+        public double tax_amount { get; set; }
     }
 
     public class InvoiceHeader_View
@@ -175,6 +228,18 @@ namespace Selrevik.Sage50CanadaSync
         public SupplierOrderHeader purchaseorder { get; set; }
         public OrderHead salesorder { get; set; }
     }
+
+    public class OrderHead
+    {
+        public int? id { get; set; }
+        public string po_number { get; set; }
+    }
+
+    public class SupplierOrderHeader
+    {
+        public string _warning { get; set; }
+        public int? id { get; set; }
+    }
     #endregion
     #region Item
     public class Item_View
@@ -186,6 +251,49 @@ namespace Selrevik.Sage50CanadaSync
         public List<Item> items { get; set; }
     }
 
+    public class Item
+    {
+        public string _warning { get; set; }
+        public int? id { get; set; }
+        public string name { get; set; }
+        public string accountsid { get; set; }
+        public string nominalcode { get; set; }
+        public string purchasenominalcode { get; set; }
+        public decimal baseprice { get; set; }
+        public bool doesnotneedconsigning { get; set; }
+        public bool isrecurringitem { get; set; }
+        public int? assetgroup_id { get; set; }
+        public int? sage50uk_department_id { get; set; }
+    }
+
+    #endregion
+    #region Supplier
+    public class Company_View
+    {
+        public string _warning { get; set; }
+        public int? page_no { get; set; }
+        public int? page_size { get; set; }
+        public int record_count { get; set; }
+        public List<Company> suppliers { get; set; }
+    }
+
+    public class Company
+    {
+        public string _warning { get; set; }
+        public int? id { get; set; }
+        public string name { get; set; }
+    }
+    #endregion
+    #region Control
+    /// <summary>
+    /// The service desk's settings that invoice posting reads.
+    /// </summary>
+    public class Control
+    {
+        public string _warning { get; set; }
+        public int? sage50ukinvoicetype { get; set; }
+        public bool? usehaloinvoiceidforaccounts { get; set; }
+    }
     #endregion
     #region Details
     /// <summary>

@@ -22,25 +22,25 @@ namespace Selrevik.Sage50CanadaSync
             if (import)
             {
                 Utility.WriteLog("Importing items from Sage to SelrevikPSA");
-                itemlist = await new SelrevikClient(Utility.selrevikInstance).GetItems(0L, false);
+                itemlist = await new HaloClient(Utility.haloInstance).GetItems(0L, false);
                 itemLog.AppendText("Importing items from Sage to SelrevikPSA:\r\n");
             }
             else if (export)
             {
                 Utility.WriteLog("Exporting items from SelrevikPSA to Sage");
-                itemlist = await new SelrevikClient(Utility.selrevikInstance).GetItems(0L, false);
+                itemlist = await new HaloClient(Utility.haloInstance).GetItems(0L, false);
                 itemLog.AppendText("Exporting items from SelrevikPSA to Sage:\r\n");
             }
             else if (all)
             {
                 Utility.WriteLog("Checking that all items records in SelrevikPSA exist in Sage");
-                itemlist = await new SelrevikClient(Utility.selrevikInstance).GetItems(0L, false);
+                itemlist = await new HaloClient(Utility.haloInstance).GetItems(0L, false);
                 itemLog.AppendText("The following item records exist in SelrevikPSA but do not match a Customer record in Sage:\r\n");
             }
             else
             {
                 Utility.WriteLog("Checking that all items records with an invoice exist in SelrevikPSA exist in Sage");
-                itemlist = await new SelrevikClient(Utility.selrevikInstance).GetItems(0L, false);
+                itemlist = await new HaloClient(Utility.haloInstance).GetItems(0L, false);
                 itemLog.AppendText("The following item records have invoices in SelrevikPSA but do not match a Customer record in Sage:\r\n");
             }
 
@@ -99,7 +99,7 @@ namespace Selrevik.Sage50CanadaSync
                                         if (item.accountsid != null && item.accountsid == "")
                                         {
                                             item.accountsid = shareID;
-                                            await new SelrevikClient(Utility.selrevikInstance).CreateItem(item);
+                                            await new HaloClient(Utility.haloInstance).CreateItem(item);
                                         }
                                     }
 
@@ -159,7 +159,7 @@ namespace Selrevik.Sage50CanadaSync
                                         if (oStockRecord.Update())
                                         {
                                             item.accountsid = "SELREVIK" + item.id;
-                                            await new SelrevikClient(Utility.selrevikInstance).CreateItem(item);
+                                            await new HaloClient(Utility.haloInstance).CreateItem(item);
                                             Utility.WriteLog("Item created in Sage - " + item.name);
                                             itemLog.AppendText("Item created in Sage - " + item.name + "(ID=" + item.id + ")\r\n");
                                         }
@@ -289,7 +289,7 @@ namespace Selrevik.Sage50CanadaSync
                                     {
                                         // The returned item replaces the local one so that its new
                                         // id can be logged.
-                                        new_item = await new SelrevikClient(Utility.selrevikInstance).CreateItem(new_item);
+                                        new_item = await new HaloClient(Utility.haloInstance).CreateItem(new_item);
                                         Utility.WriteLog("Item created in Selrevik - " + itemName);
                                         itemLog.AppendText("Item created in Selrevik - " + itemName + " (Selrevik ID=" + new_item.id + ")\r\n");
                                     }
@@ -320,7 +320,7 @@ namespace Selrevik.Sage50CanadaSync
                                     FoundItem.accountsid = stockCode;
                                     FoundItem.nominalcode = saleNominal;
                                     FoundItem.baseprice = Convert.ToDecimal(itemPrice);
-                                    FoundItem = await new SelrevikClient(Utility.selrevikInstance).CreateItem(FoundItem);
+                                    FoundItem = await new HaloClient(Utility.haloInstance).CreateItem(FoundItem);
                                     Utility.WriteLog("Item updated in Selrevik - " + itemName);
                                     itemLog.AppendText("Item updated in Selrevik - " + itemName + " (Selrevik ID=" + FoundItem.id + ")\r\n");
                                 }

@@ -19,7 +19,7 @@ namespace Selrevik.Sage50CanadaSync
         /// failure path reports to the text box and log and returns false. bypassPostedCheck lets
         /// an invoice already flagged as posted be sent again.
         /// </summary>
-        private async Task<bool> PostInvoice(Halo.DataTypes.InvoiceHeader invoiceHeader, bool bypassPostedCheck = false)
+        private async Task<bool> PostInvoice(InvoiceHeader invoiceHeader, bool bypassPostedCheck = false)
         {
             // Re-entrancy guard: the await calls below yield back to the form's message loop, so a
             // second click could otherwise start a parallel post against the same ledger workspace
@@ -34,10 +34,10 @@ namespace Selrevik.Sage50CanadaSync
                 // Set inside the try so the finally always clears it, even when an exception or an
                 // early return ends the post.
                 _isPostingInvoice = true;
-                Halo.DataTypes.Control haloConfig = await new HaloClient(Utility.haloInstance).GetControl();
+                Control haloConfig = await new HaloClient(Utility.haloInstance).GetControl();
                 bool failed = false;
                 string failureString = "";
-                List<Halo.DataTypes.Tax> taxList = await new HaloClient(Utility.haloInstance).GetTaxes();
+                List<Tax> taxList = await new HaloClient(Utility.haloInstance).GetTaxes();
 
                 SageDataObject340.SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
                 Utility.WriteLog($"Starting invoice post: HaloID={invoiceHeader.id}, Client={invoiceHeader.client_name}({invoiceHeader.client_id})");
@@ -186,7 +186,7 @@ namespace Selrevik.Sage50CanadaSync
                         // code.
                         bool itemMissing = true;
                         string itemMissingText = "";
-                        foreach (Halo.DataTypes.InvoiceDetail invoiceLine in invoiceHeader.lines)
+                        foreach (InvoiceDetail invoiceLine in invoiceHeader.lines)
                         {
                             if (invoiceLine.isgroupdesc)
                             {
@@ -209,7 +209,7 @@ namespace Selrevik.Sage50CanadaSync
                             SageDataObject340.InvoiceItem oInvoiceItem = (SageDataObject340.InvoiceItem)Add(oInvoicePost.Items);
                             on = "STOCK_CODE";
                             oInvoiceItem.Fields.Item(ref on).Value = "";
-                            Halo.DataTypes.Item mappedItem = null;
+                            Item mappedItem = null;
                             if (invoiceLine._itemid > 0)
                             {
                                 mappedItem = await new HaloClient(Utility.haloInstance).GetItem(invoiceLine._itemid);
@@ -311,7 +311,7 @@ namespace Selrevik.Sage50CanadaSync
                                 oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.net_amount;
                                 Utility.WriteLog("Attempting to Set Tax");
                                 bool taxSet = false;
-                                foreach (Halo.DataTypes.Tax tax in taxList)
+                                foreach (Tax tax in taxList)
                                 {
                                     // The line's tax_code holds the service-management tax id as a
                                     // string. It is compared with each tax's id to find its ledger

@@ -7,12 +7,7 @@ using SageDataObject340;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using SimplySDK;
-using Sage_SA.Domain.Utility;
-using SimplySDK.InvoiceModule;
 using SimplySDK.InventoryModule;
-using SimplySDK.CustomerModule;
-using SimplySDK.VendorModule;
-using SimplySDK.NominalCodeModule;
 using System.Net.Http;
 
 namespace Selrevik.Sage50CanadaSync

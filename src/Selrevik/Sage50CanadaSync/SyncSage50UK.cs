@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using SageDataObject340;
-using Sage_SA.DataTypes;
 
 namespace Selrevik.Sage50CanadaSync
 {
