@@ -168,6 +168,9 @@ namespace Selrevik.Sage50CanadaSync
                                             Utility.WriteLog("Create Item failed - " + item.name);
                                             itemLog.AppendText("Create Item failed - " + item.name + "(Selrevik ID=" + item.id + ")\r\n");
                                         }
+                                        // The added record is now the current one, so rewind
+                                        // again for the next item.
+                                        boolFlag = oStockRecord.MoveFirst();
                                     }
                                     else
                                     {

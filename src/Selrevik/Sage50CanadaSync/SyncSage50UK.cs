@@ -305,6 +305,9 @@ namespace Selrevik.Sage50CanadaSync
                                             Utility.WriteLog("Create customer failed - " + c.name);
                                             customerLog.AppendText("Create customer failed - " + c.name + "(Halo ID=" + c.id + ")\r\n");
                                         }
+                                        // The added record is now the current one, so rewind
+                                        // again for the next client.
+                                        boolFlag = oSalesRecord.MoveFirst();
 
                                     }
                                     else
