@@ -12,8 +12,12 @@ mkdir -p run
 [ -d run/Company ] || cp -r stubs/SampleCompany run/Company
 [ -f run/halo.json ] || cp stubs/halo-server/data.json run/halo.json
 halo_port=$(sed -n 's/^HaloInstanceURL=.*:\([0-9]*\).*/\1/p' "$ini")
+sql=$(sed -n 's/^SQLConnection=//p' "$ini")
+setting() { echo "$sql" | tr ';' '\n' | sed -n "s/^$1=//p"; }
 python3 stubs/halo-server/server.py "$halo_port" run/halo.json &
 servers=$!
+python3 stubs/tds-server/server.py "$(setting 'Data Source' | cut -d, -f2)" "$(setting 'User ID')" "$(setting Password)" stubs/tds-server/halo.sql &
+servers="$servers $!"
 trap 'kill $servers 2>/dev/null' EXIT
 sleep 1
 cd run
