@@ -47,7 +47,6 @@ namespace Sage50CanadaSync.Tests
             });
             File.Delete(LogFile);
             Program._auto = false;
-            SynchronizationContext.SetSynchronizationContext(context);
         }
 
         public JObject Halo => JObject.Parse(File.ReadAllText(HaloFile));
@@ -68,6 +67,8 @@ namespace Sage50CanadaSync.Tests
         public void Click(string tab, string button, Func<bool> done = null)
         {
             Get<TabControl>("sagePage").SelectedTab = Get<TabPage>(tab);
+            // The window installs its own context when it starts; this one counts the handlers too.
+            SynchronizationContext.SetSynchronizationContext(context);
             Get<Button>(button).PerformClick();
             Until(() => context.Count == 0 && (done == null || done()));
         }
