@@ -45,14 +45,15 @@ namespace Sage50CanadaSync.Tests
         [Fact]
         public void Export_creates_an_account_for_each_missing_client_and_writes_the_reference_back()
         {
-            using (var stage = new Stage())
+            // Named to come first, so the clients after it are compared once it has been added.
+            using (var stage = new Stage(halo => halo["clients"][2]["name"] = "Aardvark Ltd"))
             {
                 stage.Start();
                 string log = stage.Run("CustomersTab", "button11", "customerLog");
-                Assert.Contains("Customer created in Sage - New Horizons(ID=3)", log);
+                Assert.Contains("Customer created in Sage - Aardvark Ltd(ID=3)", log);
                 var accounts = stage.Sage["SalesRecord"];
                 Assert.Equal(new[] { "A001", "B002", "C003", "D004", "HALO3" }, accounts.Select(a => (string)a["ACCOUNT_REF"]));
-                Assert.Equal("New Horizons", (string)accounts[4]["NAME"]);
+                Assert.Equal("Aardvark Ltd", (string)accounts[4]["NAME"]);
                 Assert.Equal("4000", (string)accounts[4]["DEF_NOM_CODE"]);
                 Assert.Equal(new[] { "A001", "B002", "HALO3" }, stage.Halo["clients"].Select(c => (string)c["accountsid"]));
             }
