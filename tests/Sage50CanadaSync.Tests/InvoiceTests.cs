@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -47,18 +45,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                var console = new StringWriter();
-                TextWriter before = Console.Out;
-                Console.SetOut(console);
-                try
-                {
-                    Post(stage, "five");
-                }
-                finally
-                {
-                    Console.SetOut(before);
-                }
-                Assert.Contains("Invoice not found", console.ToString());
+                Assert.Contains("Invoice not found", Stage.Console(() => Post(stage, "five")));
                 Assert.Single(stage.Sage["Invoices"]);
             }
         }

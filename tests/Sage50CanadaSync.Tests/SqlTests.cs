@@ -1,6 +1,4 @@
-using System;
 using System.Data.SqlClient;
-using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -34,20 +32,10 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                var console = new StringWriter();
-                TextWriter before = Console.Out;
-                Console.SetOut(console);
-                string log;
-                try
-                {
-                    log = stage.Run("ItemsTab", "button15", "itemLog");
-                }
-                finally
-                {
-                    Console.SetOut(before);
-                }
+                string log = null;
+                string console = Stage.Console(() => log = stage.Run("ItemsTab", "button15", "itemLog"));
                 Assert.Equal("The following Charge Rate records exist on invoices in GarneTix but do not match an Inventory record in Sage:\r\nOut of hours(ID=2)\r\n\r\n", log);
-                Assert.Contains("SUPPORTOOH", console.ToString());
+                Assert.Contains("SUPPORTOOH", console);
 
                 stage.Get<CheckBox>("SageAlertsCheckbox").Checked = true;
                 Assert.Contains("SUPPORTOOH", Stage.Answer(DialogResult.OK, () => stage.Run("ItemsTab", "button15", "itemLog")));

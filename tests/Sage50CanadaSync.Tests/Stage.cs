@@ -82,6 +82,23 @@ namespace Sage50CanadaSync.Tests
             return box.Text;
         }
 
+        /// <summary>Runs the action and returns what it wrote to the console.</summary>
+        public static string Console(Action action)
+        {
+            var console = new StringWriter();
+            TextWriter before = System.Console.Out;
+            System.Console.SetOut(console);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(before);
+            }
+            return console.ToString();
+        }
+
         /// <summary>Waits for a task of the program's own, pumping the window's messages meanwhile.</summary>
         public static T Result<T>(System.Threading.Tasks.Task<T> task)
         {
