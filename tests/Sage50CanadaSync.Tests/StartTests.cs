@@ -46,6 +46,7 @@ namespace Sage50CanadaSync.Tests
                 Assert.Equal("New Horizons", (string)sage["SalesRecord"].Single(r => (string)r["ACCOUNT_REF"] == "HALO3")["NAME"]);
                 Assert.Equal(new[] { "LAPTOP1", "SUPPORT", "CABLE", "SELREVIK3", "SELREVIK2" }, sage["StockRecord"].Select(r => (string)r["STOCK_CODE"]));
                 Assert.Equal(new[] { "A001", "B002", "HALO3" }, stage.Halo["clients"].Select(c => (string)c["accountsid"]));
+                Assert.DoesNotContain("letmein", File.ReadAllText(Stage.LogFile));
             }
         }
 

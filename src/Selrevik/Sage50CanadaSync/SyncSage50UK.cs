@@ -90,8 +90,7 @@ namespace Selrevik.Sage50CanadaSync
             {
                 string sageFullDatapath = Utility.GetINISageFullDatapath();
                 Utility.WriteLog("Auto Path = " + sageFullDatapath);
-                // This writes the Sage username and password to the log in plain text.
-                Utility.WriteLog(sageUsername + " - " + sagePassword);
+                Utility.WriteLog(sageUsername);
                 sageWorkSpace = sageSessionManager.Workspaces.Add("HaloPSA");
                 try
                 {
@@ -109,7 +108,7 @@ namespace Selrevik.Sage50CanadaSync
                     }
                     
                
-                    Utility.WriteLog("Cannot connect to Sage - ensure that Datapath, Username and Password are correct - path=" + sageDatapath);
+                    Utility.WriteLog("Cannot connect to Sage - ensure that Datapath, Username and Password are correct - path=" + sageFullDatapath);
                     Close();
                 }
                 catch (Exception ex)
