@@ -43,5 +43,16 @@ namespace Sage50CanadaSync.Tests
                 Assert.Contains("Invalid client id or secret", System.IO.File.ReadAllText(Stage.LogFile));
             }
         }
+
+        [Fact]
+        public void A_secret_with_form_characters_still_gets_a_token()
+        {
+            const string secret = "s3cr+t&scope=x=y";
+            using (var stage = new Stage(halo => halo["auth"]["client_secret"] = secret, secret: secret))
+            {
+                stage.Form = Program.CreateForm();
+                Assert.Equal(3, Stage.Result(new HaloClient(Utility.haloInstance).GetClients(0)).clients.Count());
+            }
+        }
     }
 }

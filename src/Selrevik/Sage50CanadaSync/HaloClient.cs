@@ -100,8 +100,8 @@ namespace Selrevik.Sage50CanadaSync
             // below, and the error comes back as "GetToken error" in tokenResult.error.
             var authInfo = await AuthInfo();
             OAuthTokenResult tokenResult = new OAuthTokenResult();
-            // clientID and secret are concatenated as given into the form body, not URL-encoded.
-            string bodyParameters = "client_id=" + clientID + "&grant_type=client_credentials&scope=all&client_secret=" + secret;
+            // clientID and secret are URL-encoded into the form body.
+            string bodyParameters = "client_id=" + Uri.EscapeDataString(clientID) + "&grant_type=client_credentials&scope=all&client_secret=" + Uri.EscapeDataString(secret);
             using (var client = new HttpClient())
             {
                 try
@@ -127,14 +127,17 @@ namespace Selrevik.Sage50CanadaSync
                         try
                         {
                             // A failed token response is first read as a JSON error object. If
-                            // that parses but errorDescription is blank, nothing is logged and
-                            // tokenResult.error stays null, so the caller sees neither token nor
-                            // error.
+                            // that parses but errorDescription is blank, the status is the error.
                             OAuthTokenError errors = (OAuthTokenError)JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync(), typeof(OAuthTokenError));
                             if (!string.IsNullOrWhiteSpace(errors.errorDescription))
                             {
                                 Utility.WriteLog(errors.errorDescription);
                                 tokenResult.error = errors.errorDescription;
+                            }
+                            else
+                            {
+                                tokenResult.error = $"GetToken error : {(int)response.StatusCode} - {response.ReasonPhrase}";
+                                Utility.WriteLog(tokenResult.error);
                             }
 
                         }
