@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using System.Linq;
 using Xunit;
 
@@ -56,6 +57,18 @@ namespace Sage50CanadaSync.Tests
                 Assert.Equal("Aardvark Ltd", (string)accounts[4]["NAME"]);
                 Assert.Equal("4000", (string)accounts[4]["DEF_NOM_CODE"]);
                 Assert.Equal(new[] { "A001", "B002", "HALO3" }, stage.Halo["clients"].Select(c => (string)c["accountsid"]));
+            }
+        }
+
+        [Fact]
+        public void Export_to_a_company_without_accounts_creates_one_for_every_client()
+        {
+            using (var stage = new Stage(sage: sage => sage["SalesRecord"] = new JArray()))
+            {
+                stage.Start();
+                stage.Run("CustomersTab", "button11", "customerLog");
+                Assert.Equal(new[] { "HALO1", "HALO2", "HALO3" }, stage.Sage["SalesRecord"].Select(a => (string)a["ACCOUNT_REF"]));
+                Assert.Equal(new[] { "HALO1", "HALO2", "HALO3" }, stage.Halo["clients"].Select(c => (string)c["accountsid"]));
             }
         }
     }

@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -72,6 +73,38 @@ namespace Sage50CanadaSync.Tests
                 Assert.Equal("Monitor 24 inch", (string)stock["SELREVIK2"]["DESCRIPTION"]);
                 Assert.Equal(2, (int)stock["SELREVIK3"]["ITEM_TYPE"]);
                 Assert.Equal(new[] { "LAPTOP1", "SELREVIK2", "SELREVIK3" }, stage.Halo["items"].Select(i => (string)i["accountsid"]));
+            }
+        }
+
+        [Fact]
+        public void Items_are_compared_with_the_stock_records_whatever_the_categories_hold()
+        {
+            using (var stage = new Stage(sage: sage => sage["StockRecord"] = new JArray()))
+            {
+                stage.Start();
+                stage.Run("ItemsTab", "button12", "itemLog");
+                Assert.Equal(new[] { "SELREVIK3", "SELREVIK1", "SELREVIK2" }, stage.Sage["StockRecord"].Select(s => (string)s["STOCK_CODE"]));
+            }
+            using (var stage = new Stage(sage: sage => sage["StockCategory"] = new JArray()))
+            {
+                stage.Start();
+                string log = stage.Run("ItemsTab", "button4", "itemLog");
+                Assert.Contains("Item found in Selrevik - Laptop 14 inch (Sage ID=LAPTOP1)", log);
+                Assert.Contains("Item not Found in Sage- Monitor 24 inch(Selrevik ID=2)", log);
+            }
+        }
+
+        [Fact]
+        public void A_service_desk_that_refuses_during_import_is_reported()
+        {
+            using (var stage = new Stage())
+            {
+                stage.Start();
+                Selrevik.Sage50CanadaSync.Utility.haloInstance.secret = "wrong";
+                Selrevik.Sage50CanadaSync.Utility.haloInstance.haloToken = null;
+                string log = stage.Run("ItemsTab", "button3", "itemLog");
+                Assert.Contains("Error 3 - ", log);
+                Assert.Contains("Error 3 - ", System.IO.File.ReadAllText(Stage.LogFile));
             }
         }
     }

@@ -45,14 +45,14 @@ namespace Selrevik.Sage50CanadaSync
             }
 
             StockRecord oStockRecord = sageWorkSpace.CreateObject("StockRecord");
-            // This result is overwritten at once by the category cursor. Both passes are therefore
-            // gated on the stock category table having at least one record.
+            // The passes are gated on the stock records, not on the categories. With no stock
+            // records only an import, which has nothing to read, is skipped.
             boolFlag = oStockRecord.MoveFirst();
             StockCategory oStockCategory = sageWorkSpace.CreateObject("StockCategory");
-            boolFlag = oStockCategory.MoveFirst();
+            oStockCategory.MoveFirst();
             try
             {
-                if (boolFlag)
+                if (boolFlag || !import)
                 {
                     // The platform-to-accounts pass runs for check and export, but never for
                     // import.
@@ -334,12 +334,14 @@ namespace Selrevik.Sage50CanadaSync
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utility.WriteLog("Error 3 - " + ex.Message);
+                itemLog.AppendText("Error 3 - " + ex.Message + "\r\n");
             }
 
             // This line is reached even when the outer try fails, because any error there is
-            // caught and discarded. The log always ends with a blank line.
+            // caught and reported. The log always ends with a blank line.
             itemLog.AppendText("\r\n");
         }
     }

@@ -219,9 +219,9 @@ namespace Selrevik.Sage50CanadaSync
                 Utility.WriteLog("Connecting to Sage Database");
                 SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
                 boolFlag = oSalesRecord.MoveFirst();
-                // When the Sage sales ledger is empty, MoveFirst returns false and both passes are
-                // skipped, so nothing is reported or created in either direction.
-                if (boolFlag)
+                // When the Sage sales ledger is empty, MoveFirst returns false: only an import, which
+                // has nothing to read, is skipped; the Halo clients are still checked or exported.
+                if (boolFlag || !import)
                 {
                     // The Halo-to-Sage pass runs for the check modes and for export; an import
                     // only runs the Sage-to-Halo pass below.
