@@ -178,5 +178,34 @@ namespace Sage50CanadaSync.Tests
                 Assert.Equal(new[] { 7, 7 }, stage.Halo["payments"].Select(p => (int)p["invoice_id"]));
             }
         }
+
+        [Fact]
+        public void A_line_without_a_stock_code_stops_the_invoice_even_when_a_good_line_follows()
+        {
+            using (var stage = new Stage(halo => ((JArray)halo["invoices"][0]["lines"]).AddFirst(JObject.FromObject(new { id = 50, _itemid = 3, nominal_code = "", item_code = "4010", qty_order = 1 }))))
+            {
+                stage.Start();
+                Assert.Contains("Invoice not posted, reason is below:\r\n Product does not exist in Sage (4010)", Post(stage, "5"));
+                Assert.Single(stage.Sage["Invoices"]);
+                Assert.False((bool)stage.Halo["invoices"][0]["posted"]);
+            }
+        }
+
+        [Fact]
+        public void An_invoice_posted_to_Sage_that_the_service_desk_cannot_record_says_so()
+        {
+            using (var stage = new Stage())
+            {
+                stage.Start();
+                // The service desk can still answer, but no longer save anything.
+                string halo = System.IO.Path.Combine(stage.Dir, "halo.json");
+                System.IO.File.Delete(halo);
+                System.IO.Directory.CreateDirectory(halo);
+                string log = Post(stage, "5");
+                Assert.Contains("Invoice posted successfully, Sage ID is 1002", log);
+                Assert.Contains("could not be marked as posted in GarneTix", log);
+                Assert.Equal("A001", (string)SageInvoice(stage, 1002)["ACCOUNT_REF"]);
+            }
+        }
     }
 }

@@ -183,7 +183,8 @@ namespace Selrevik.Sage50CanadaSync
                         // This starts true, so an invoice with no lines, or with only
                         // group-description lines, is rejected. After the loop it reflects only
                         // the last posted line, and itemMissingText holds only the last missing
-                        // code.
+                        // code; an earlier line without a stock code also marks the invoice as
+                        // failed, so a later good line cannot let it through.
                         bool itemMissing = true;
                         string itemMissingText = "";
                         foreach (InvoiceDetail invoiceLine in invoiceHeader.lines)
@@ -199,13 +200,13 @@ namespace Selrevik.Sage50CanadaSync
                             if (!checkOneItem(invoiceLine.nominal_code))
                             {
                                 failed = true;
-                                failureString += "GarneTix Item \"\" does not exist in Sage - please ensure item exist in Sage before posting invoice.\r\n";
+                                failureString += "GarneTix Item \"" + invoiceLine.nominal_code + "\" does not exist in Sage - please ensure item exist in Sage before posting invoice.\r\n";
                                 continue;
                             }
                             // The item is added to the invoice before its stock code is known. A
                             // line that ends up without a stock code stays in the items
-                            // collection, but the itemMissing check then stops Update from
-                            // running.
+                            // collection, but the itemMissing and failed checks then stop Update
+                            // from running.
                             SageDataObject340.InvoiceItem oInvoiceItem = (SageDataObject340.InvoiceItem)Add(oInvoicePost.Items);
                             on = "STOCK_CODE";
                             oInvoiceItem.Fields.Item(ref on).Value = "";
@@ -361,6 +362,8 @@ namespace Selrevik.Sage50CanadaSync
                             {
                                 itemMissing = true;
                                 itemMissingText = "Product does not exist in Sage (" + invoiceLine.item_code + ") - \r\n";
+                                failed = true;
+                                failureString += itemMissingText;
                             }
                         }
                         // Both of these checks run before Update, so nothing is written to the
@@ -376,14 +379,19 @@ namespace Selrevik.Sage50CanadaSync
                             return false;
                         }
                         // The invoice is marked posted and written back only after the ledger
-                        // accepts it. If the write-back throws, the ledger already holds the
-                        // invoice while the service-management side still shows it as unposted.
+                        // accepts it. The post then counts as done; a failed write-back (which
+                        // CreateInvoice returns in _warning) is reported so that the invoice,
+                        // still unposted on the service-management side, is not posted again.
                         if (oInvoicePost.Update())
                         {
                             invoiceHeader.posted = new bool?(value: true);
                             invoiceHeader.invoicenumber = nextInvID.ToString();
-                            await new HaloClient(Utility.haloInstance).CreateInvoice(invoiceHeader);
+                            InvoiceHeader written = await new HaloClient(Utility.haloInstance).CreateInvoice(invoiceHeader);
                             invoiceTextBox.AppendText(" - Invoice posted successfully, Sage ID is " + invoiceHeader.invoicenumber + "\r\n");
+                            if (written._warning != null)
+                            {
+                                invoiceTextBox.AppendText(" - but it could not be marked as posted in GarneTix, do not post it again, error = " + written._warning + "\r\n");
+                            }
                             return true;
                         }
                         // A false result from Update is reported using the session's last error
