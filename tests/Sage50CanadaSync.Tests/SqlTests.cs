@@ -1,4 +1,5 @@
 using System.Data.SqlClient;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,6 +40,12 @@ namespace Sage50CanadaSync.Tests
 
                 stage.Get<CheckBox>("SageAlertsCheckbox").Checked = true;
                 Assert.Contains("SUPPORTOOH", Stage.Answer(DialogResult.OK, () => stage.Run("ItemsTab", "button15", "itemLog")));
+
+                // A company that cannot be opened leaves no rate looking matched.
+                File.WriteAllText(Stage.INIFile, File.ReadAllText(Stage.INIFile).Replace("SageDatapath=", "SageDatapath=" + stage.Dir + "/missing"));
+                log = stage.Run("ItemsTab", "button15", "itemLog");
+                Assert.Contains("Standard hour(ID=1) - ", log);
+                Assert.Contains("Cabling(ID=4) - ", log);
             }
         }
     }

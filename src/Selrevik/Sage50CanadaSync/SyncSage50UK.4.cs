@@ -36,8 +36,8 @@ namespace Selrevik.Sage50CanadaSync
 				try
 				{
 					// The database is opened again for every charge-rate row. Messages from a
-					// failed open or lookup go only into results and are never shown, so failed
-					// rows look the same as matched ones.
+					// failed open or lookup are collected in results and listed with the row
+					// below, so failed rows do not look the same as matched ones.
 					if (SDKInstanceManager.Instance.OpenDatabase(Utility.GetINISageDatapath(), Utility.GetINISageUsername(), Utility.SagePassword, true, "GarneTix", "GarneTix", 1))
 					{
 						if (SageAlertsCheckbox.Checked == false)
@@ -57,8 +57,8 @@ namespace Selrevik.Sage50CanadaSync
 						try
 						{
 							// A charge rate is reported as missing only when LoadByPartCode
-							// returns false for its fvalue2 part code. A lookup that throws is not
-							// listed.
+							// returns false for its fvalue2 part code. A lookup that throws is
+							// listed with its message instead.
 							if (!InvLed.LoadByPartCode(r["fvalue2"].ToString()))
 							{
 								itemLog.AppendText(r["fvalue"].ToString() + "(ID=" + r["fcode"].ToString() + ")\r\n");
@@ -69,10 +69,18 @@ namespace Selrevik.Sage50CanadaSync
 							results.Messages.Add("Lookup FAILED: " + e.Message);
 						}
 					}
+					else
+					{
+						results.Messages.Add("Cannot open the Sage database");
+					}
 				}
 				catch (Exception e)
 				{
 					results.Messages.Add(e.Message);
+				}
+				foreach (string message in results.Messages)
+				{
+					itemLog.AppendText(r["fvalue"].ToString() + "(ID=" + r["fcode"].ToString() + ") - " + message + "\r\n");
 				}
 
 			}
@@ -381,13 +389,13 @@ namespace Selrevik.Sage50CanadaSync
 							// paid amount.
 							if ((Convert.ToByte(Read(oHeaderData, "TYPE"))) == 1)
 							{
-								if (Convert.ToInt32(Read(oHeaderData, "AMOUNT_PAID")) > 0)
+								if (Convert.ToDouble(Read(oHeaderData, "AMOUNT_PAID")) > 0)
 								{
 									SplitData oSplitData = oHeaderData.Link;
 									oSplitData.MoveFirst();
 									do
 									{
-										if (Convert.ToInt32(Read(oSplitData, "AMOUNT_PAID")) > 0) {
+										if (Convert.ToDouble(Read(oSplitData, "AMOUNT_PAID")) > 0) {
 											UsageData oUsageData = oSplitData.Link;
 											oUsageData.MoveFirst();
 											do
