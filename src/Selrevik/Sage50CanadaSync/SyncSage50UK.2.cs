@@ -94,9 +94,9 @@ namespace Selrevik.Sage50CanadaSync
                                         itemFound = true;
                                         Utility.WriteLog("Found Selrevik Item in Sage by name - " + item.name);
                                         // The stock code is back-filled only when the accounts id
-                                        // is an empty string, not when it is null. The item is
-                                        // then saved so later runs match it by code.
-                                        if (item.accountsid != null && item.accountsid == "")
+                                        // is empty or null. The item is then saved so later runs
+                                        // match it by code.
+                                        if (string.IsNullOrEmpty(item.accountsid))
                                         {
                                             item.accountsid = shareID;
                                             await new HaloClient(Utility.haloInstance).CreateItem(item);
@@ -185,6 +185,7 @@ namespace Selrevik.Sage50CanadaSync
                                 // rest of the pass.
                                 Utility.WriteLog("Error 2 - " + exception1.Message);
                                 itemLog.AppendText(exception1.Message);
+                                boolFlag = oStockRecord.MoveFirst();
                             }
                         }
                     }
@@ -192,8 +193,8 @@ namespace Selrevik.Sage50CanadaSync
                     // start.
                     boolFlag = oStockRecord.MoveFirst();
                     // The accounts-to-platform pass runs for import and the check modes, but never
-                    // for export.
-                    if (!export)
+                    // for export alone. Import wins when both are set.
+                    if (import || !export)
                     {
                         while (boolFlag)
                         {

@@ -146,14 +146,15 @@ namespace Selrevik.Sage50CanadaSync
                 {
                     MessageBox.Show("Cannot connect to Sage - ensure that Datapath, Username and Password are correct");
                     Close();
+                    return;
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
                 Close();
+                return;
             }
-            // This still runs after Close() is called on a failed connection.
             getAssetGroups();
             MessageBoxAlert.Instance.MainForm = this;
         }
@@ -258,11 +259,11 @@ namespace Selrevik.Sage50CanadaSync
                                         customerFound = true;
 
                                         Utility.WriteLog("Found Halo customer in Sage by name - " + c.name);
-                                        // Only a Halo client whose accounts ID is an empty string,
-                                        // not null, gets the Sage reference copied back; a client
-                                        // with any other accounts ID is left as it is even though
-                                        // its name matched.
-                                        if (c.accountsid != null && c.accountsid == "")
+                                        // Only a Halo client whose accounts ID is empty or null
+                                        // gets the Sage reference copied back; a client with any
+                                        // other accounts ID is left as it is even though its name
+                                        // matched.
+                                        if (string.IsNullOrEmpty(c.accountsid))
                                         {
                                             c.accountsid = sageAccId;
 
@@ -322,14 +323,15 @@ namespace Selrevik.Sage50CanadaSync
                             catch (Exception ex)
                             {
                               Utility.WriteLog("Error 2 - " + ex.Message);
+                              boolFlag = oSalesRecord.MoveFirst();
 
                             }
                         }
                     }
 
                     // The Sage-to-Halo pass runs for the check modes and for import; an export
-                    // only runs the pass above.
-                    if (!export)
+                    // only runs the pass above. Import wins when both are set.
+                    if (import || !export)
                     {
                         boolFlag = oSalesRecord.MoveFirst();
                         while (boolFlag)
@@ -462,8 +464,7 @@ namespace Selrevik.Sage50CanadaSync
 
             // first get the halo customer record we are checking with
             Area x = await new HaloClient(Utility.haloInstance).GetOneClient(customer_id);
-            // A null accounts ID gets past this check, and Find is then run with a null reference.
-            if (x != null && x.accountsid != "")
+            if (x != null && !string.IsNullOrEmpty(x.accountsid))
             {
                 // next search the database for an account with that particular accounts id
                 SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
