@@ -205,9 +205,8 @@ namespace Selrevik.Sage50CanadaSync
 
                     // record_count starts at 99999 so the first page is always fetched. After that
                     // the server's count decides. For example, 120 records fetch pages 1, 2 and 3
-                    // (offsets 0, 50 and 100 are below 120) and stop at 150. The literal 50 must
-                    // match page_size, or pages are skipped or requested again.
-                    while ((page_no - 1) * 50 < record_count)
+                    // (offsets 0, 50 and 100 are below 120) and stop at 150.
+                    while ((page_no - 1) * page_size < record_count)
                     {
                         var response = await client.GetAsync("invoice?pageinate=true&page_size="+ page_size +"&page_no="+page_no+"&order=name&notpostedonly="+notpostedonly+"&" +
                                             "includelines=true&includeinvoices=true&includecredits=false&includepoinvoices=false&order=invoice_date"+paidstring+"&ignore_non_third_party=true");
@@ -273,7 +272,7 @@ namespace Selrevik.Sage50CanadaSync
 
                     // Same paging rule as GetInvoices: 50 per page until the server's record_count
                     // is covered, and a failed page discards earlier pages.
-                    while ((page_no - 1) * 50 < record_count)
+                    while ((page_no - 1) * page_size < record_count)
                     {
                         // Bills are the purchase-order invoices (includepoinvoices=true) with
                         // ordinary invoices and credits excluded. Unlike GetInvoices, no
@@ -432,7 +431,7 @@ namespace Selrevik.Sage50CanadaSync
 
                     // Same paging rule as GetInvoices. Only customers flagged for invoice sync are
                     // requested. ticketId and idOnly are not used in the request.
-                    while ((page_no - 1) * 50 < record_count)
+                    while ((page_no - 1) * page_size < record_count)
                     {
                         var response = await client.GetAsync("client?pageinate=true&page_size="+page_size+"&page_no="+page_no+"&order=name&only_invoice_sync_customers=true");
                         if (response.IsSuccessStatusCode)
@@ -483,7 +482,7 @@ namespace Selrevik.Sage50CanadaSync
                     int record_count = 99999;
 
                     // Same paging rule as GetInvoices, applied to suppliers.
-                    while ((page_no - 1) * 50 < record_count)
+                    while ((page_no - 1) * page_size < record_count)
                     {
                         var response = await client.GetAsync("supplier?pageinate=true&page_size="+page_size+"&page_no="+page_no+"&order=name");
                         if (response.IsSuccessStatusCode)
@@ -694,7 +693,7 @@ namespace Selrevik.Sage50CanadaSync
 
                     // Same paging rule as GetInvoices, applied to items. ticketId and idOnly are
                     // not used in the request.
-                    while ((page_no - 1) * 50 < record_count)
+                    while ((page_no - 1) * page_size < record_count)
                     {
                         var response = await client.GetAsync("item?pageinate=true&page_size="+page_size+"&page_no="+page_no+"&order=name");
                         if (response.IsSuccessStatusCode)

@@ -315,19 +315,16 @@ namespace Selrevik.Sage50CanadaSync
 
 		/// <summary>
 		/// Late-bound access to an SDK record's Fields collection, for objects whose static type is
-		/// only object. The name is passed by ref because Item takes a ref object argument.
+		/// only object.
 		/// </summary>
 		public static void Write(object oObject, string fname, object value)
 		{
-			Object Missing = fname;
-			((Fields)oObject.GetType().InvokeMember("Fields", BindingFlags.GetProperty, null, oObject, null)).Item(ref Missing).Value = value;
+			((Fields)oObject.GetType().InvokeMember("Fields", BindingFlags.GetProperty, null, oObject, null)).Item(fname).Value = value;
 		}
 
 		public static object Read(object oObject, string fname)
 		{
-			Object Missing = fname;
-			object value = ((Fields)oObject.GetType().InvokeMember("Fields", BindingFlags.GetProperty, null, oObject, null)).Item(ref Missing).Value;
-			return value;
+			return ((Fields)oObject.GetType().InvokeMember("Fields", BindingFlags.GetProperty, null, oObject, null)).Item(fname).Value;
 		}
 		public static object Add(object oObject)
 		{

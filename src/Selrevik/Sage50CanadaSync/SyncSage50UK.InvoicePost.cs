@@ -53,7 +53,6 @@ namespace Selrevik.Sage50CanadaSync
                 // item problems are collected into the same failure message, but it never reaches
                 // Update.
                 string customerCode = await checkOneCustomer(invoiceHeader.client_id.Value);
-                object on;
                 if (customerCode == "")
                 {
                     failed = true;
@@ -61,9 +60,7 @@ namespace Selrevik.Sage50CanadaSync
                 }
                 else
                 {
-                    SageDataObject340.Fields fields = oSalesRecord.Fields;
-                    on = "Account_Ref";
-                    fields.Item(ref on).Value = customerCode;
+                    oSalesRecord.Fields.Item("Account_Ref").Value = customerCode;
                     // Find loads the customer record, so later reads of oSalesRecord return that
                     // customer's name, address, telephone, contact and default tax code. When no
                     // customer was found these reads run against an unloaded record.
@@ -78,8 +75,7 @@ namespace Selrevik.Sage50CanadaSync
                     // nextInvID is the number written back after posting.
                     int nextInvID = oInvoicePost.GetNextNumber();
                     oInvoicePost.Header.Fields("Invoice_Number").Value = nextInvID;
-                    on = "Account_Ref";
-                    oInvoicePost.Header.Fields("ACCOUNT_REF").Value = oSalesRecord.Fields.Item(ref on)?.Value;
+                    oInvoicePost.Header.Fields("ACCOUNT_REF").Value = oSalesRecord.Fields.Item("Account_Ref")?.Value;
                     oInvoicePost.Header.Fields("Invoice_Date").Value = invoiceHeader.invoice_date.Value.Date;
                     // The 0 value marks a product invoice and selects the product SERVICE_FLAG on
                     // every line. Any other value leaves lines flagged as service.
@@ -118,18 +114,12 @@ namespace Selrevik.Sage50CanadaSync
                     Utility.WriteLog("Before Address function");
                     // The invoice address comes from the ledger customer record, while the
                     // delivery address below comes from the invoice's own site fields.
-                    on = "NAME";
-                    oInvoicePost.Header.Fields("NAME").Value = oSalesRecord.Fields.Item(ref on)?.Value;
-                    on = "ADDRESS_1";
-                    oInvoicePost.Header.Fields("ADDRESS_1").Value = oSalesRecord.Fields.Item(ref on)?.Value;
-                    on = "ADDRESS_2";
-                    oInvoicePost.Header.Fields("ADDRESS_2").Value = oSalesRecord.Fields.Item(ref on)?.Value;
-                    on = "ADDRESS_3";
-                    oInvoicePost.Header.Fields("ADDRESS_3").Value = oSalesRecord.Fields.Item(ref on)?.Value;
-                    on = "ADDRESS_4";
-                    oInvoicePost.Header.Fields("ADDRESS_4").Value = oSalesRecord.Fields.Item(ref on)?.Value;
-                    on = "ADDRESS_5";
-                    oInvoicePost.Header.Fields("ADDRESS_5").Value = oSalesRecord.Fields.Item(ref on)?.Value;
+                    oInvoicePost.Header.Fields("NAME").Value = oSalesRecord.Fields.Item("NAME")?.Value;
+                    oInvoicePost.Header.Fields("ADDRESS_1").Value = oSalesRecord.Fields.Item("ADDRESS_1")?.Value;
+                    oInvoicePost.Header.Fields("ADDRESS_2").Value = oSalesRecord.Fields.Item("ADDRESS_2")?.Value;
+                    oInvoicePost.Header.Fields("ADDRESS_3").Value = oSalesRecord.Fields.Item("ADDRESS_3")?.Value;
+                    oInvoicePost.Header.Fields("ADDRESS_4").Value = oSalesRecord.Fields.Item("ADDRESS_4")?.Value;
+                    oInvoicePost.Header.Fields("ADDRESS_5").Value = oSalesRecord.Fields.Item("ADDRESS_5")?.Value;
                     oInvoicePost.Header.Fields("DELIVERY_NAME").Value = invoiceHeader.site_name;
                     oInvoicePost.Header.Fields("DEL_ADDRESS_1").Value = invoiceHeader.address1;
                     oInvoicePost.Header.Fields("DEL_ADDRESS_2").Value = invoiceHeader.address2;
@@ -141,24 +131,21 @@ namespace Selrevik.Sage50CanadaSync
                     // the header still gets filled.
                     try
                     {
-                        on = "TELEPHONE";
-                        oInvoicePost.Header.Fields("CUST_TEL_NUMBER").Value = oSalesRecord.Fields.Item(ref on)?.Value;
+                        oInvoicePost.Header.Fields("CUST_TEL_NUMBER").Value = oSalesRecord.Fields.Item("TELEPHONE")?.Value;
                     }
                     catch (Exception)
                     {
                     }
                     try
                     {
-                        on = "CONTACT_NAME";
-                        oInvoicePost.Header.Fields("CONTACT_NAME").Value = oSalesRecord.Fields.Item(ref on)?.Value;
+                        oInvoicePost.Header.Fields("CONTACT_NAME").Value = oSalesRecord.Fields.Item("CONTACT_NAME")?.Value;
                     }
                     catch (Exception)
                     {
                     }
                     try
                     {
-                        on = "DEF_TAX_CODE";
-                        oInvoicePost.Header.Fields("GLOBAL_TAX_CODE").Value = oSalesRecord.Fields.Item(ref on)?.Value;
+                        oInvoicePost.Header.Fields("GLOBAL_TAX_CODE").Value = oSalesRecord.Fields.Item("DEF_TAX_CODE")?.Value;
                     }
                     catch (Exception)
                     {
@@ -208,8 +195,7 @@ namespace Selrevik.Sage50CanadaSync
                             // collection, but the itemMissing and failed checks then stop Update
                             // from running.
                             SageDataObject340.InvoiceItem oInvoiceItem = (SageDataObject340.InvoiceItem)Add(oInvoicePost.Items);
-                            on = "STOCK_CODE";
-                            oInvoiceItem.Fields.Item(ref on).Value = "";
+                            oInvoiceItem.Fields.Item("STOCK_CODE").Value = "";
                             Item mappedItem = null;
                             if (invoiceLine._itemid > 0)
                             {
@@ -224,8 +210,7 @@ namespace Selrevik.Sage50CanadaSync
                                 {
                                     itemMissing = false;
                                     Utility.WriteLog("StockCode 1= = " + mappedItem.accountsid);
-                                    on = "STOCK_CODE";
-                                    oInvoiceItem.Fields.Item(ref on).Value = mappedItem.accountsid;
+                                    oInvoiceItem.Fields.Item("STOCK_CODE").Value = mappedItem.accountsid;
                                 }
                                 else
                                 {
@@ -236,13 +221,11 @@ namespace Selrevik.Sage50CanadaSync
                             {
                                 itemMissing = false;
                                 Utility.WriteLog("StockCode 2= = " + invoiceLine.nominal_code);
-                                on = "STOCK_CODE";
-                                oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.nominal_code;
+                                oInvoiceItem.Fields.Item("STOCK_CODE").Value = invoiceLine.nominal_code;
                             }
-                            on = "STOCK_CODE";
                             // Text, description, codes, amounts and tax are filled only for lines
                             // that resolved to a stock code.
-                            if (oInvoiceItem.Fields.Item(ref on).Value != "")
+                            if (oInvoiceItem.Fields.Item("STOCK_CODE").Value != "")
                             {
                                 if (invoiceLine.item_longdescription != null)
                                 {
@@ -257,59 +240,48 @@ namespace Selrevik.Sage50CanadaSync
                                 // Description is left unset.
                                 if (!string.IsNullOrWhiteSpace(invoiceLine.comment_1))
                                 {
-                                    on = "Description";
                                     // Substring is reached only when Length is over 120, so it
                                     // never overruns.
-                                    oInvoiceItem.Fields.Item(ref on).Value = (invoiceLine.comment_1.Length <= 120) ? invoiceLine.comment_1 : invoiceLine.comment_1.Substring(0, 120);
+                                    oInvoiceItem.Fields.Item("Description").Value = (invoiceLine.comment_1.Length <= 120) ? invoiceLine.comment_1 : invoiceLine.comment_1.Substring(0, 120);
                                 }
                                 else if (!string.IsNullOrWhiteSpace(invoiceLine.item_longdescription))
                                 {
-                                    on = "Description";
-                                    oInvoiceItem.Fields.Item(ref on).Value = (invoiceLine.item_longdescription.Length <= 120) ? invoiceLine.item_longdescription : invoiceLine.item_longdescription.Substring(0, 120);
+                                    oInvoiceItem.Fields.Item("Description").Value = (invoiceLine.item_longdescription.Length <= 120) ? invoiceLine.item_longdescription : invoiceLine.item_longdescription.Substring(0, 120);
                                 }
                                 else if (!string.IsNullOrWhiteSpace(invoiceLine.item_shortdescription))
                                 {
-                                    on = "Description";
-                                    oInvoiceItem.Fields.Item(ref on).Value = (invoiceLine.item_shortdescription.Length <= 120) ? invoiceLine.item_shortdescription : invoiceLine.item_shortdescription.Substring(0, 120);
+                                    oInvoiceItem.Fields.Item("Description").Value = (invoiceLine.item_shortdescription.Length <= 120) ? invoiceLine.item_shortdescription : invoiceLine.item_shortdescription.Substring(0, 120);
                                 }
                                 if (invoiceLine.item_code != null && invoiceLine.item_code != "")
                                 {
                                     Utility.WriteLog("NominalCode 1= = " + invoiceLine.item_code);
-                                    on = "Nominal_Code";
-                                    oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.item_code;
+                                    oInvoiceItem.Fields.Item("Nominal_Code").Value = invoiceLine.item_code;
                                 }
                                 else
                                 {
                                     Utility.WriteLog("NominalCode 2= = " + invoiceLine.item_code);
-                                    on = "Nominal_Code";
-                                    oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.item_code;
+                                    oInvoiceItem.Fields.Item("Nominal_Code").Value = invoiceLine.item_code;
                                 }
                                 if (invoiceType == 0)
                                 {
-                                    on = "SERVICE_FLAG";
-                                    oInvoiceItem.Fields.Item(ref on).Value = SageDataObject340.InvoiceType.sdoProductInvoice;
+                                    oInvoiceItem.Fields.Item("SERVICE_FLAG").Value = SageDataObject340.InvoiceType.sdoProductInvoice;
                                 }
                                 else
                                 {
-                                    on = "SERVICE_FLAG";
-                                    oInvoiceItem.Fields.Item(ref on).Value = SageDataObject340.InvoiceType.sdoServiceInvoice;
+                                    oInvoiceItem.Fields.Item("SERVICE_FLAG").Value = SageDataObject340.InvoiceType.sdoServiceInvoice;
                                 }
                                 Utility.WriteLog("Attempting to Set Department");
                                 if (mappedItem != null && mappedItem.sage50uk_department_id > 0)
                                 {
                                     Utility.WriteLog("Department = " + mappedItem.sage50uk_department_id);
-                                    on = "DEPT_NUMBER";
-                                    oInvoiceItem.Fields.Item(ref on).Value = mappedItem.sage50uk_department_id;
+                                    oInvoiceItem.Fields.Item("DEPT_NUMBER").Value = mappedItem.sage50uk_department_id;
                                 }
-                                on = "Qty_Order";
                                 // Quantity, price, net and tax amounts are passed through as given
                                 // and are not recalculated here, so the ledger receives the
                                 // service-management totals.
-                                oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.qty_order;
-                                on = "Unit_Price";
-                                oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.unit_price;
-                                on = "Net_Amount";
-                                oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.net_amount;
+                                oInvoiceItem.Fields.Item("Qty_Order").Value = invoiceLine.qty_order;
+                                oInvoiceItem.Fields.Item("Unit_Price").Value = invoiceLine.unit_price;
+                                oInvoiceItem.Fields.Item("Net_Amount").Value = invoiceLine.net_amount;
                                 Utility.WriteLog("Attempting to Set Tax");
                                 bool taxSet = false;
                                 foreach (Tax tax in taxList)
@@ -317,7 +289,7 @@ namespace Selrevik.Sage50CanadaSync
                                     // The line's tax_code holds the service-management tax id as a
                                     // string. It is compared with each tax's id to find its ledger
                                     // code and rate.
-                                    if (!(invoiceLine.tax_code == Convert.ToString((object)tax.id)))
+                                    if (!(invoiceLine.tax_code == Convert.ToString(tax.id)))
                                     {
                                         continue;
                                     }
@@ -329,17 +301,14 @@ namespace Selrevik.Sage50CanadaSync
                                     if (int.TryParse(tax.code.Replace("T", "").Replace("t", ""), out taxCode))
                                     {
                                         Utility.WriteLog("Setting Tax Code successfully to  - " + tax.code);
-                                        on = "Tax_Code";
-                                        oInvoiceItem.Fields.Item(ref on).Value = (short)taxCode;
+                                        oInvoiceItem.Fields.Item("Tax_Code").Value = (short)taxCode;
                                     }
                                     else
                                     {
                                         Utility.WriteLog("Setting Tax Code to 1 as Tax Code invalid - must be 1-10 ");
-                                        on = "Tax_Code";
-                                        oInvoiceItem.Fields.Item(ref on).Value = (short)1;
+                                        oInvoiceItem.Fields.Item("Tax_Code").Value = (short)1;
                                     }
-                                    on = "Tax_Rate";
-                                    oInvoiceItem.Fields.Item(ref on).Value = tax.value;
+                                    oInvoiceItem.Fields.Item("Tax_Rate").Value = tax.value;
                                     taxSet = true;
                                     break;
                                 }
@@ -348,15 +317,11 @@ namespace Selrevik.Sage50CanadaSync
                                 if (!taxSet)
                                 {
                                     Utility.WriteLog("Setting Tax Code to default - " + Read(oSalesRecord, "DEF_TAX_CODE"));
-                                    on = "Tax_Code";
-                                    oInvoiceItem.Fields.Item(ref on).Value = (short)Read(oSalesRecord, "DEF_TAX_CODE");
+                                    oInvoiceItem.Fields.Item("Tax_Code").Value = (short)Read(oSalesRecord, "DEF_TAX_CODE");
                                 }
-                                on = "Tax_Amount";
-                                oInvoiceItem.Fields.Item(ref on).Value = invoiceLine.tax_amount;
-                                on = "Comment_1";
-                                oInvoiceItem.Fields.Item(ref on).Value = "";
-                                on = "Comment_2";
-                                oInvoiceItem.Fields.Item(ref on).Value = "";
+                                oInvoiceItem.Fields.Item("Tax_Amount").Value = invoiceLine.tax_amount;
+                                oInvoiceItem.Fields.Item("Comment_1").Value = "";
+                                oInvoiceItem.Fields.Item("Comment_2").Value = "";
                             }
                             else
                             {
@@ -384,7 +349,7 @@ namespace Selrevik.Sage50CanadaSync
                         // still unposted on the service-management side, is not posted again.
                         if (oInvoicePost.Update())
                         {
-                            invoiceHeader.posted = new bool?(value: true);
+                            invoiceHeader.posted = true;
                             invoiceHeader.invoicenumber = nextInvID.ToString();
                             InvoiceHeader written = await new HaloClient(Utility.haloInstance).CreateInvoice(invoiceHeader);
                             invoiceTextBox.AppendText(" - Invoice posted successfully, Sage ID is " + invoiceHeader.invoicenumber + "\r\n");
