@@ -110,8 +110,8 @@ namespace Selrevik.Sage50CanadaSync
 			try
 			{
 				NominalRecord oNominalRecord = sageWorkSpace.CreateObject("NominalRecord");
-				boolFlag = oNominalRecord.MoveFirst();
-				while (boolFlag)
+				onRecord = oNominalRecord.MoveFirst();
+				while (onRecord)
 				{
 					Lookup record = new Lookup()
 					{
@@ -148,7 +148,7 @@ namespace Selrevik.Sage50CanadaSync
 					}
 
 
-					boolFlag = oNominalRecord.MoveNext();
+					onRecord = oNominalRecord.MoveNext();
 				}
 			}
 			catch (Exception e)

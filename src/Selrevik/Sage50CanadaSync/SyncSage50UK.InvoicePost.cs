@@ -364,22 +364,22 @@ namespace Selrevik.Sage50CanadaSync
                         invoiceTextBox.AppendText(" - Invoice failed to post, error =  " + sageSessionManager.LastError.Code.ToString() + " - " + sageSessionManager.LastError.Text + "\r\n");
                         Utility.WriteLog(" - Invoice failed to post1, error =  " + sageSessionManager.LastError.Code.ToString() + " - " + sageSessionManager.LastError.Text + "\r\n");
                     }
-                    catch (Exception ex4)
+                    catch (Exception ex)
                     {
-                        invoiceTextBox.AppendText("Invoice failed to post, error message is: " + ex4.Message + "\r\n");
-                        Utility.WriteLog("Invoice failed to post2, error message is: " + ex4.Message + "\r\n" + ex4.StackTrace);
+                        invoiceTextBox.AppendText("Invoice failed to post, error message is: " + ex.Message + "\r\n");
+                        Utility.WriteLog("Invoice failed to post2, error message is: " + ex.Message + "\r\n" + ex.StackTrace);
                     }
                 }
-                catch (Exception ex5)
+                catch (Exception ex)
                 {
-                    invoiceTextBox.AppendText("Invoice failed to post, error message is: " + ex5.Message + "\r\n");
-                    Utility.WriteLog("Invoice failed to post3, error message is: " + ex5.Message + "\r\n" + ex5.StackTrace);
+                    invoiceTextBox.AppendText("Invoice failed to post, error message is: " + ex.Message + "\r\n");
+                    Utility.WriteLog("Invoice failed to post3, error message is: " + ex.Message + "\r\n" + ex.StackTrace);
                 }
             }
-            catch (Exception ex6)
+            catch (Exception ex)
             {
-                invoiceTextBox.AppendText("Invoice post error, error message is: " + ex6.Message + "\r\n");
-                Utility.WriteLog("Invoice post error, error message is: " + ex6.Message + "\r\n" + ex6.StackTrace);
+                invoiceTextBox.AppendText("Invoice post error, error message is: " + ex.Message + "\r\n");
+                Utility.WriteLog("Invoice post error, error message is: " + ex.Message + "\r\n" + ex.StackTrace);
             }
             finally
             {

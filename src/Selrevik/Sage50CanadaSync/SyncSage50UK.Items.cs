@@ -47,12 +47,12 @@ namespace Selrevik.Sage50CanadaSync
             StockRecord oStockRecord = sageWorkSpace.CreateObject("StockRecord");
             // The passes are gated on the stock records, not on the categories. With no stock
             // records only an import, which has nothing to read, is skipped.
-            boolFlag = oStockRecord.MoveFirst();
+            onRecord = oStockRecord.MoveFirst();
             StockCategory oStockCategory = sageWorkSpace.CreateObject("StockCategory");
             oStockCategory.MoveFirst();
             try
             {
-                if (boolFlag || !import)
+                if (onRecord || !import)
                 {
                     // The platform-to-accounts pass runs for check and export, but never for
                     // import.
@@ -69,10 +69,10 @@ namespace Selrevik.Sage50CanadaSync
                                 bool itemFound = false;
 
 
-                                while (boolFlag)
+                                while (onRecord)
                                 {
                                     string itemName = oStockRecord.Fields["DESCRIPTION"].Value;
-                                    string shareID = oStockRecord.Fields["STOCK_CODE"].Value;
+                                    string stockCode = oStockRecord.Fields["STOCK_CODE"].Value;
                                     string saleNominal = oStockRecord.Fields["NOMINAL_CODE"].Value;
                                     string purchaseNominal = oStockRecord.Fields["PURCHASE_NOMINAL_CODE"].Value;
                                     int itemType = oStockRecord.Fields["ITEM_TYPE"].Value;
@@ -84,7 +84,7 @@ namespace Selrevik.Sage50CanadaSync
                                     // The accounts id is tried before the name, and both
                                     // comparisons are case-sensitive. The scan does not stop on a
                                     // match, so several stock records can match one item.
-                                    if (item.accountsid != null && shareID == item.accountsid)
+                                    if (item.accountsid != null && stockCode == item.accountsid)
                                     {
                                         Utility.WriteLog("Found Selrevik Item in Sage by Accounts ID - " + item.name);
                                         itemFound = true;
@@ -98,16 +98,16 @@ namespace Selrevik.Sage50CanadaSync
                                         // match it by code.
                                         if (string.IsNullOrEmpty(item.accountsid))
                                         {
-                                            item.accountsid = shareID;
+                                            item.accountsid = stockCode;
                                             await new HaloClient(Utility.haloInstance).CreateItem(item);
                                         }
                                     }
 
-                                    boolFlag = oStockRecord.MoveNext();
+                                    onRecord = oStockRecord.MoveNext();
                                 }
                                 // Rewinds so the next platform item scans from the first stock
                                 // record.
-                                boolFlag = oStockRecord.MoveFirst();
+                                onRecord = oStockRecord.MoveFirst();
                                
 
                                 if (!itemFound)
@@ -170,7 +170,7 @@ namespace Selrevik.Sage50CanadaSync
                                         }
                                         // The added record is now the current one, so rewind
                                         // again for the next item.
-                                        boolFlag = oStockRecord.MoveFirst();
+                                        onRecord = oStockRecord.MoveFirst();
                                     }
                                     else
                                     {
@@ -179,24 +179,24 @@ namespace Selrevik.Sage50CanadaSync
                                     }
                                 }
                             }
-                            catch (Exception exception1)
+                            catch (Exception ex)
                             {
                                 // Errors are caught per item, so one bad item does not stop the
                                 // rest of the pass.
-                                Utility.WriteLog("Error 2 - " + exception1.Message);
-                                itemLog.AppendText(exception1.Message);
-                                boolFlag = oStockRecord.MoveFirst();
+                                Utility.WriteLog("Error 2 - " + ex.Message);
+                                itemLog.AppendText(ex.Message);
+                                onRecord = oStockRecord.MoveFirst();
                             }
                         }
                     }
                     // Rewinds after the first pass, which leaves the cursor at the end or at the
                     // start.
-                    boolFlag = oStockRecord.MoveFirst();
+                    onRecord = oStockRecord.MoveFirst();
                     // The accounts-to-platform pass runs for import and the check modes, but never
                     // for export alone. Import wins when both are set.
                     if (import || !export)
                     {
-                        while (boolFlag)
+                        while (onRecord)
                         {
                             string itemName = oStockRecord.Fields["DESCRIPTION"].Value;
                             string stockCode = oStockRecord.Fields["STOCK_CODE"].Value;
@@ -330,7 +330,7 @@ namespace Selrevik.Sage50CanadaSync
                                 }
                                 
                             }
-                            boolFlag = oStockRecord.MoveNext();
+                            onRecord = oStockRecord.MoveNext();
                         }
                     }
                 }

@@ -26,7 +26,7 @@ namespace Selrevik.Sage50CanadaSync
         private List<AssetGroup> assetGroup_list;
         private List<Lookup> lookup_list;
         private List<Tax> taxList;
-        bool boolFlag;
+        bool onRecord;
         private bool _isPostingInvoice;
 
         private System.ComponentModel.IContainer components;
@@ -99,10 +99,10 @@ namespace Selrevik.Sage50CanadaSync
                         SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
                         // Walks every sales record once after connecting and keeps none of the
                         // data.
-                        boolFlag = oSalesRecord.MoveFirst();
-                        while (boolFlag)
+                        onRecord = oSalesRecord.MoveFirst();
+                        while (onRecord)
                         {
-                            boolFlag = oSalesRecord.MoveNext();
+                            onRecord = oSalesRecord.MoveNext();
                         }
                         return;
                     }
@@ -136,10 +136,10 @@ namespace Selrevik.Sage50CanadaSync
                     Utility.WriteLog("Auto Path Save = " + sagePath);
                     Utility.SaveSageINIAPI("", "", "", "", "", sagePath);
                     SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
-                    boolFlag = oSalesRecord.MoveFirst();
-                    while (boolFlag)
+                    onRecord = oSalesRecord.MoveFirst();
+                    while (onRecord)
                     {
-                        boolFlag = oSalesRecord.MoveNext();
+                        onRecord = oSalesRecord.MoveNext();
                     }
                 }
                 else
@@ -181,11 +181,11 @@ namespace Selrevik.Sage50CanadaSync
         {
             // All four modes fetch the same Halo client list; the mode only changes the log text
             // here and which passes run later.
-            Area_View x;
+            Area_View clientList;
             if (import)
             {
                 Utility.WriteLog("Importing customers from Sage to HaloPSA");
-                x = await new HaloClient(Utility.haloInstance).GetClients(0);
+                clientList = await new HaloClient(Utility.haloInstance).GetClients(0);
                 customerLog.AppendText("Importing customers from Sage to HaloPSA:\r\n");
                
 
@@ -193,21 +193,21 @@ namespace Selrevik.Sage50CanadaSync
             else if (export)
             {
                 Utility.WriteLog("Exporting customers from HaloPSA to Sage");
-                x = await new HaloClient(Utility.haloInstance).GetClients(0);
+                clientList = await new HaloClient(Utility.haloInstance).GetClients(0);
                 customerLog.AppendText("Exporting customers from HaloPSA to Sage:\r\n");
 
             }
             else if (all)
             {
                 Utility.WriteLog("Checking that all customer records in HaloPSA exist in Sage");
-                x = await new HaloClient(Utility.haloInstance).GetClients(0);
+                clientList = await new HaloClient(Utility.haloInstance).GetClients(0);
                 customerLog.AppendText("The following Customer records exist in HaloPSA but do not match a Customer record in Sage:\r\n");
 
             }
             else
             {
                 Utility.WriteLog("Checking that all customer records with an invoice exist in HaloPSA exist in Sage");
-                x = await new HaloClient(Utility.haloInstance).GetClients(0);
+                clientList = await new HaloClient(Utility.haloInstance).GetClients(0);
                 customerLog.AppendText("The following Customer records have invoices in HaloPSA but do not match a Customer record in Sage:\r\n");
 
             }
@@ -219,19 +219,19 @@ namespace Selrevik.Sage50CanadaSync
             {
                 Utility.WriteLog("Connecting to Sage Database");
                 SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
-                boolFlag = oSalesRecord.MoveFirst();
+                onRecord = oSalesRecord.MoveFirst();
                 // When the Sage sales ledger is empty, MoveFirst returns false: only an import, which
                 // has nothing to read, is skipped; the Halo clients are still checked or exported.
-                if (boolFlag || !import)
+                if (onRecord || !import)
                 {
                     // The Halo-to-Sage pass runs for the check modes and for export; an import
                     // only runs the Sage-to-Halo pass below.
                     if (!import)
                     {
-                        Utility.WriteLog("Checking " + x.record_count + " records");
-                        customerLog.AppendText("Checking " + x.record_count + " records\r\n");
+                        Utility.WriteLog("Checking " + clientList.record_count + " records");
+                        customerLog.AppendText("Checking " + clientList.record_count + " records\r\n");
 
-                        foreach (Area c in x.clients)
+                        foreach (Area c in clientList.clients)
                         {
                             try
                             {
@@ -240,7 +240,7 @@ namespace Selrevik.Sage50CanadaSync
                                 // work grows as Halo clients times Sage records. The loop does not
                                 // stop on a match, so a later Sage record can match too and
                                 // trigger another Halo update.
-                                while (boolFlag)
+                                while (onRecord)
                                 {
 
                                     string sageName = oSalesRecord.Fields.Item("NAME").Value;
@@ -270,12 +270,12 @@ namespace Selrevik.Sage50CanadaSync
                                             await new HaloClient(Utility.haloInstance).CreateClient(c); //create the client on Halo using the method we already have - just replacing the account id
                                         }
                                     }
-                                    boolFlag = oSalesRecord.MoveNext();
+                                    onRecord = oSalesRecord.MoveNext();
                                 }
                                 // Rewind the cursor so the next Halo client is compared from the
                                 // first Sage record again; without this, every client after the
                                 // first would see an exhausted cursor and be reported as missing.
-                                boolFlag = oSalesRecord.MoveFirst();
+                                onRecord = oSalesRecord.MoveFirst();
                                 if (!customerFound)
                                 {
                                     if (export)
@@ -307,7 +307,7 @@ namespace Selrevik.Sage50CanadaSync
                                         }
                                         // The added record is now the current one, so rewind
                                         // again for the next client.
-                                        boolFlag = oSalesRecord.MoveFirst();
+                                        onRecord = oSalesRecord.MoveFirst();
 
                                     }
                                     else
@@ -323,7 +323,7 @@ namespace Selrevik.Sage50CanadaSync
                             catch (Exception ex)
                             {
                               Utility.WriteLog("Error 2 - " + ex.Message);
-                              boolFlag = oSalesRecord.MoveFirst();
+                              onRecord = oSalesRecord.MoveFirst();
 
                             }
                         }
@@ -333,8 +333,8 @@ namespace Selrevik.Sage50CanadaSync
                     // only runs the pass above. Import wins when both are set.
                     if (import || !export)
                     {
-                        boolFlag = oSalesRecord.MoveFirst();
-                        while (boolFlag)
+                        onRecord = oSalesRecord.MoveFirst();
+                        while (onRecord)
                         {
                             //Check Inactive
                             if (oSalesRecord.Fields.Item("INACTIVE_FLAG").Value != 1)
@@ -353,7 +353,7 @@ namespace Selrevik.Sage50CanadaSync
                                 Area tClient = new Area(); 
 
                                 // Check if the customer already exists in Halo
-                                foreach (Area c in x.clients)
+                                foreach (Area c in clientList.clients)
                                 {
                                     // Check if the name is identical
                                     if (!String.IsNullOrWhiteSpace(c.name) && c.name.Equals(customerName, StringComparison.OrdinalIgnoreCase))
@@ -440,7 +440,7 @@ namespace Selrevik.Sage50CanadaSync
 
                             }
 
-                            boolFlag = oSalesRecord.MoveNext();
+                            onRecord = oSalesRecord.MoveNext();
                         }
                     }
                     
@@ -463,17 +463,17 @@ namespace Selrevik.Sage50CanadaSync
             string sageCustomerName = "";
 
             // first get the halo customer record we are checking with
-            Area x = await new HaloClient(Utility.haloInstance).GetOneClient(customer_id);
-            if (x != null && !string.IsNullOrEmpty(x.accountsid))
+            Area client = await new HaloClient(Utility.haloInstance).GetOneClient(customer_id);
+            if (client != null && !string.IsNullOrEmpty(client.accountsid))
             {
                 // next search the database for an account with that particular accounts id
                 SalesRecord oSalesRecord = sageWorkSpace.CreateObject("SalesRecord");
-                oSalesRecord.Fields.Item("ACCOUNT_REF").Value = x.accountsid;
+                oSalesRecord.Fields.Item("ACCOUNT_REF").Value = client.accountsid;
                 // Find searches on the ACCOUNT_REF value set just above.
                 if (oSalesRecord.Find(false))
                 {
                     sageCustomerName = oSalesRecord.Fields.Item("ACCOUNT_REF").Value;
-                    Utility.WriteLog("Customer found in Sage - " + x.name);
+                    Utility.WriteLog("Customer found in Sage - " + client.name);
                 }
             }
             return sageCustomerName;
