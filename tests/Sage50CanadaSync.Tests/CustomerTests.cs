@@ -12,7 +12,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                foreach (string button in new[] { "button5", "button2" })
+                foreach (string button in new[] { "checkAllCustomersButton", "checkInvoicedCustomersButton" })
                 {
                     string log = stage.Run("CustomersTab", button, "customerLog");
                     Assert.Contains("Customer not Found in Sage- New Horizons(Halo ID=3)", log);
@@ -30,7 +30,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                string log = stage.Run("CustomersTab", "button10", "customerLog");
+                string log = stage.Run("CustomersTab", "importCustomersButton", "customerLog");
                 Assert.Contains("Customer created/updated in Halo - Corner Cafe(Halo ID=4)", log);
                 var clients = stage.Halo["clients"];
                 Assert.Equal(new[] { "Acme Ltd", "Bright Sparks", "New Horizons", "Corner Cafe" }, clients.Select(c => (string)c["name"]));
@@ -50,7 +50,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage(halo => halo["clients"][2]["name"] = "Aardvark Ltd"))
             {
                 stage.Start();
-                string log = stage.Run("CustomersTab", "button11", "customerLog");
+                string log = stage.Run("CustomersTab", "exportCustomersButton", "customerLog");
                 Assert.Contains("Customer created in Sage - Aardvark Ltd(ID=3)", log);
                 var accounts = stage.Sage["SalesRecord"];
                 Assert.Equal(new[] { "A001", "B002", "C003", "D004", "HALO3" }, accounts.Select(a => (string)a["ACCOUNT_REF"]));
@@ -66,7 +66,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage(sage: sage => sage["SalesRecord"] = new JArray()))
             {
                 stage.Start();
-                stage.Run("CustomersTab", "button11", "customerLog");
+                stage.Run("CustomersTab", "exportCustomersButton", "customerLog");
                 Assert.Equal(new[] { "HALO1", "HALO2", "HALO3" }, stage.Sage["SalesRecord"].Select(a => (string)a["ACCOUNT_REF"]));
                 Assert.Equal(new[] { "HALO1", "HALO2", "HALO3" }, stage.Halo["clients"].Select(c => (string)c["accountsid"]));
             }

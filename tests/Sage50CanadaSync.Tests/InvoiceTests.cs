@@ -10,7 +10,7 @@ namespace Sage50CanadaSync.Tests
         private static string Post(Stage stage, string id)
         {
             stage.Get<TextBox>("invoiceSelection").Text = id;
-            stage.Click("InvoicesTab", "button9");
+            stage.Click("InvoicesTab", "postInvoiceButton");
             return stage.Get<TextBox>("invoiceTextBox").Text;
         }
 
@@ -71,7 +71,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage(halo => halo["clients"][1]["accountsid"] = "B002"))
             {
                 stage.Start();
-                stage.Click("InvoicesTab", "button8");
+                stage.Click("InvoicesTab", "postAllInvoicesButton");
                 Assert.Equal(new[] { "A001", "B002" }, stage.Sage["Invoices"].Skip(1).Select(i => (string)i["ACCOUNT_REF"]));
                 // Invoice 6's line has no stock code of its own: it comes from the service desk's item.
                 Assert.Equal("LAPTOP1", (string)SageInvoice(stage, 1003)["Items"][0]["STOCK_CODE"]);
@@ -153,8 +153,8 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                stage.Get<TextBox>("textBox1").Text = "7";
-                stage.Click("InvoicesTab", "button6");
+                stage.Get<TextBox>("paymentInvoiceSelection").Text = "7";
+                stage.Click("InvoicesTab", "checkPaymentsButton");
                 string log = stage.Get<TextBox>("invoiceTextBox").Text;
                 Assert.Contains("Payment added to Halo - 100", log);
                 Assert.Contains("Payment added to Halo - 20", log);
@@ -171,7 +171,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                stage.Click("InvoicesTab", "button13");
+                stage.Click("InvoicesTab", "checkAllPaymentsButton");
                 string log = stage.Get<TextBox>("invoiceTextBox").Text;
                 Assert.Contains("Checking Invoice with GarneTix ID of 5 for Acme Ltd", log);
                 Assert.DoesNotContain("ID of 20", log);

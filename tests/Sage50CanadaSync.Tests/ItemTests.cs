@@ -13,7 +13,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                string log = stage.Run("ItemsTab", "button4", "itemLog");
+                string log = stage.Run("ItemsTab", "checkItemsButton", "itemLog");
                 Assert.Contains("Nominal Code added to Halo - Sales - Services", log);
                 Assert.Contains("Item not Found in Sage- Monitor 24 inch(Selrevik ID=2)", log);
                 Assert.Contains("Item not found in Selrevik - Support hour (Sage ID=SUPPORT)", log);
@@ -31,7 +31,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                string log = stage.Run("ItemsTab", "button3", "itemLog");
+                string log = stage.Run("ItemsTab", "importItemsButton", "itemLog");
                 Assert.Contains("Item updated in Selrevik - Laptop 14 inch (Selrevik ID=1)", log);
                 var items = stage.Halo["items"].ToDictionary(i => (string)i["name"]);
                 Assert.Equal(5, items.Count);
@@ -54,7 +54,7 @@ namespace Sage50CanadaSync.Tests
             {
                 stage.Start();
                 stage.Get<ComboBox>("itemGroupImportCombo").SelectedIndex = -1;
-                Assert.Equal("Please select an Item Group", Stage.Answer(DialogResult.OK, () => stage.Click("ItemsTab", "button3")));
+                Assert.Equal("Please select an Item Group", Stage.Answer(DialogResult.OK, () => stage.Click("ItemsTab", "importItemsButton")));
                 Assert.Equal(3, stage.Halo["items"].Count());
             }
         }
@@ -65,7 +65,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                stage.Run("ItemsTab", "button12", "itemLog");
+                stage.Run("ItemsTab", "exportItemsButton", "itemLog");
                 var stock = stage.Sage["StockRecord"].ToDictionary(s => (string)s["STOCK_CODE"]);
                 Assert.Equal(new[] { "LAPTOP1", "SUPPORT", "CABLE", "SELREVIK3", "SELREVIK2" }, stock.Keys);
                 Assert.Equal(0, (int)stock["SELREVIK2"]["ITEM_TYPE"]);
@@ -82,13 +82,13 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage(sage: sage => sage["StockRecord"] = new JArray()))
             {
                 stage.Start();
-                stage.Run("ItemsTab", "button12", "itemLog");
+                stage.Run("ItemsTab", "exportItemsButton", "itemLog");
                 Assert.Equal(new[] { "SELREVIK3", "SELREVIK1", "SELREVIK2" }, stage.Sage["StockRecord"].Select(s => (string)s["STOCK_CODE"]));
             }
             using (var stage = new Stage(sage: sage => sage["StockCategory"] = new JArray()))
             {
                 stage.Start();
-                string log = stage.Run("ItemsTab", "button4", "itemLog");
+                string log = stage.Run("ItemsTab", "checkItemsButton", "itemLog");
                 Assert.Contains("Item found in Selrevik - Laptop 14 inch (Sage ID=LAPTOP1)", log);
                 Assert.Contains("Item not Found in Sage- Monitor 24 inch(Selrevik ID=2)", log);
             }
@@ -102,7 +102,7 @@ namespace Sage50CanadaSync.Tests
                 stage.Start();
                 Selrevik.Sage50CanadaSync.Utility.haloInstance.secret = "wrong";
                 Selrevik.Sage50CanadaSync.Utility.haloInstance.haloToken = null;
-                string log = stage.Run("ItemsTab", "button3", "itemLog");
+                string log = stage.Run("ItemsTab", "importItemsButton", "itemLog");
                 Assert.Contains("Error 3 - ", log);
                 Assert.Contains("Error 3 - ", System.IO.File.ReadAllText(Stage.LogFile));
             }

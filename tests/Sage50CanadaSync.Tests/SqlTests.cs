@@ -13,7 +13,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                Assert.Equal("Connection Open  !", Stage.Answer(DialogResult.OK, () => stage.Click("InvoicesTab", "m_projectButton")));
+                Assert.Equal("Connection Open  !", Stage.Answer(DialogResult.OK, () => stage.Click("InvoicesTab", "testSqlConnectionButton")));
             }
         }
 
@@ -23,7 +23,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage(sqlPassword: "wrong"))
             {
                 stage.Start();
-                Assert.Throws<SqlException>(() => stage.Click("InvoicesTab", "m_projectButton"));
+                Assert.Throws<SqlException>(() => stage.Click("InvoicesTab", "testSqlConnectionButton"));
             }
         }
 
@@ -34,16 +34,16 @@ namespace Sage50CanadaSync.Tests
             {
                 stage.Start();
                 string log = null;
-                string console = Stage.Console(() => log = stage.Run("ItemsTab", "button15", "itemLog"));
+                string console = Stage.Console(() => log = stage.Run("ItemsTab", "checkChargeRatesButton", "itemLog"));
                 Assert.Equal("The following Charge Rate records exist on invoices in GarneTix but do not match an Inventory record in Sage:\r\nOut of hours(ID=2)\r\n\r\n", log);
                 Assert.Contains("SUPPORTOOH", console);
 
                 stage.Get<CheckBox>("SageAlertsCheckbox").Checked = true;
-                Assert.Contains("SUPPORTOOH", Stage.Answer(DialogResult.OK, () => stage.Run("ItemsTab", "button15", "itemLog")));
+                Assert.Contains("SUPPORTOOH", Stage.Answer(DialogResult.OK, () => stage.Run("ItemsTab", "checkChargeRatesButton", "itemLog")));
 
                 // A company that cannot be opened leaves no rate looking matched.
                 File.WriteAllText(Stage.INIFile, File.ReadAllText(Stage.INIFile).Replace("SageDatapath=", "SageDatapath=" + stage.Dir + "/missing"));
-                log = stage.Run("ItemsTab", "button15", "itemLog");
+                log = stage.Run("ItemsTab", "checkChargeRatesButton", "itemLog");
                 Assert.Contains("Standard hour(ID=1) - ", log);
                 Assert.Contains("Cabling(ID=4) - ", log);
             }

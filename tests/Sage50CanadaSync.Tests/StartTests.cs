@@ -80,7 +80,7 @@ namespace Sage50CanadaSync.Tests
             using (var stage = new Stage())
             {
                 stage.Start();
-                Assert.Equal("SDK Poster", Stage.Answer(DialogResult.OK, () => stage.Click("InvoicesTab", "button1"), "SDKPosterForm"));
+                Assert.Equal("SDK Poster", Stage.Answer(DialogResult.OK, () => stage.Click("InvoicesTab", "sdkPosterButton"), "SDKPosterForm"));
             }
         }
     }

@@ -169,17 +169,17 @@ namespace Selrevik.Sage50CanadaSync
 			}
 			if (itemGroupImportCombo.Items.Count > 0)
 			{
-				// The first asset group is selected, so button3's check for a selected item group
-				// passes whenever any group was loaded.
+				// The first asset group is selected, so importItemsButton's check for a selected item
+				// group passes whenever any group was loaded.
 				itemGroupImportCombo.SelectedIndex = 0;
 			}
 		}
-		private void button5_Click(object sender, EventArgs e)
+		private void checkAllCustomersButton_Click(object sender, EventArgs e)
 		{
 			checkCustomers(true, false, false);
 		}
 
-		private void button2_Click(object sender, EventArgs e)
+		private void checkInvoicedCustomersButton_Click(object sender, EventArgs e)
 		{
 			checkCustomers(false, false, false);
 		}
@@ -191,12 +191,12 @@ namespace Selrevik.Sage50CanadaSync
 			return true;
 		}
 
-		private void button4_Click(object sender, EventArgs e)
+		private void checkItemsButton_Click(object sender, EventArgs e)
 		{
 			checkItems(true, false, false);
 		}
 
-		private void button3_Click(object sender, EventArgs e)
+		private void importItemsButton_Click(object sender, EventArgs e)
 		{
 			if (itemGroupImportCombo.SelectedIndex < 0)
 			{
@@ -208,13 +208,13 @@ namespace Selrevik.Sage50CanadaSync
 
 
 
-		private async void button9_Click(object sender, EventArgs e)
+		private async void postInvoiceButton_Click(object sender, EventArgs e)
 		{
 			try
 			{
-				button9.Enabled = false;
+				postInvoiceButton.Enabled = false;
 				// int.Parse throws FormatException for non-numeric input. That case only writes to
-				// the console, and button9 is re-enabled in finally.
+				// the console, and postInvoiceButton is re-enabled in finally.
 				int invoice_no = int.Parse(invoiceSelection.Text);
 				HaloClient hc = new HaloClient(Utility.haloInstance);
 				InvoiceHeader ih = await hc.GetOneInvoice(invoice_no);
@@ -244,14 +244,14 @@ namespace Selrevik.Sage50CanadaSync
 			}
 			finally
 			{
-				button9.Enabled = true;
+				postInvoiceButton.Enabled = true;
 			}
 
 		}
 
-		private async void button8_Click(object sender, EventArgs e)
+		private async void postAllInvoicesButton_Click(object sender, EventArgs e)
 		{
-			button8.Enabled = false;
+			postAllInvoicesButton.Enabled = false;
 			try
 			{
 				HaloClient hc = new HaloClient(Utility.haloInstance);
@@ -270,7 +270,7 @@ namespace Selrevik.Sage50CanadaSync
 			}
 			finally
 			{
-				button8.Enabled = true;
+				postAllInvoicesButton.Enabled = true;
 			}
 		}
 
@@ -281,22 +281,22 @@ namespace Selrevik.Sage50CanadaSync
 			checkChargeRates(true);
 		}
 
-		private void button6_Click(object sender, EventArgs e)
+		private void checkChargeRatesButton_Click(object sender, EventArgs e)
 		{
 			checkChargeRates(false);
 		}
 
-		private void button10_Click(object sender, EventArgs e)
+		private void importCustomersButton_Click(object sender, EventArgs e)
 		{
 			checkCustomers(false, false, true);
 		}
 
-		private void button11_Click(object sender, EventArgs e)
+		private void exportCustomersButton_Click(object sender, EventArgs e)
 		{
 			checkCustomers(false, true, false);
 		}
 
-		private void button12_Click(object sender, EventArgs e)
+		private void exportItemsButton_Click(object sender, EventArgs e)
 		{
 			checkItems(false, true, false);
 		}
@@ -331,11 +331,11 @@ namespace Selrevik.Sage50CanadaSync
 			return oObject.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oObject, null);
 		}
 
-		private async void button6_Click_1(object sender, EventArgs e)
+		private async void checkAllPaymentsButton_Click(object sender, EventArgs e)
 		{
 			HaloClient hc = new HaloClient(Utility.haloInstance);
-			// The status-check counterpart of button8: these invoices go to CheckPaid and are not
-			// posted. The empty-list message wording is shared with posting.
+			// The status-check counterpart of postAllInvoicesButton: these invoices go to CheckPaid
+			// and are not posted. The empty-list message wording is shared with posting.
 			InvoiceHeader_View invoiceHeader_List = await hc.GetInvoices(true, 1);
 			foreach (InvoiceHeader o in invoiceHeader_List.invoices)
 			{
@@ -462,12 +462,12 @@ namespace Selrevik.Sage50CanadaSync
 			}
 			return false;
 		}
-		private async void button6_Click_2(object sender, EventArgs e)
+		private async void checkPaymentsButton_Click(object sender, EventArgs e)
 		{
 			int invoice_no;
 			try
 			{
-				invoice_no = int.Parse(textBox1.Text);
+				invoice_no = int.Parse(paymentInvoiceSelection.Text);
 				HaloClient hc = new HaloClient(Utility.haloInstance);
 				InvoiceHeader ih = await hc.GetOneInvoice(invoice_no);
 				await CheckPaid(ih);

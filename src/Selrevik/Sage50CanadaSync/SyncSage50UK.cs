@@ -32,29 +32,29 @@ namespace Selrevik.Sage50CanadaSync
         private System.ComponentModel.IContainer components;
         private TabPage InvoicesTab;
         private TextBox invoiceTextBox;
-        private GroupBox groupBox4;
+        private GroupBox invoicesGroupBox;
         private CheckBox SageAlertsCheckbox;
         private Button m_getVersionButton;
-        private Button button1;
-        private Button m_projectButton;
+        private Button sdkPosterButton;
+        private Button testSqlConnectionButton;
         private TextBox invoiceSelection;
-        private Button button8;
-        private Button button9;
+        private Button postAllInvoicesButton;
+        private Button postInvoiceButton;
         private TabPage ItemsTab;
         private TextBox itemLog;
-        private GroupBox groupBox3;
-        private Label label1;
+        private GroupBox itemsGroupBox;
+        private Label itemGroupImportLabel;
         private ComboBox itemGroupImportCombo;
-        private Button button12;
-        private Button button3;
-        private Button button4;
+        private Button exportItemsButton;
+        private Button importItemsButton;
+        private Button checkItemsButton;
         private TabPage CustomersTab;
         private TextBox customerLog;
-        private GroupBox groupBox2;
-        private Button button11;
-        private Button button10;
-        private Button button2;
-        private Button button5;
+        private GroupBox customersGroupBox;
+        private Button exportCustomersButton;
+        private Button importCustomersButton;
+        private Button checkInvoicedCustomersButton;
+        private Button checkAllCustomersButton;
         private TabControl sagePage;
         private TabPage tabPage1;
         private Label label8;
@@ -70,10 +70,10 @@ namespace Selrevik.Sage50CanadaSync
         private Label label17;
         private Label label18;
         private PictureBox pictureBox4;
-        private Button button6;
-        private TextBox textBox1;
-        private Button button15;
-        private Button button13;
+        private Button checkPaymentsButton;
+        private TextBox paymentInvoiceSelection;
+        private Button checkChargeRatesButton;
+        private Button checkAllPaymentsButton;
 
         public SyncSage50UK()
         {
@@ -160,7 +160,7 @@ namespace Selrevik.Sage50CanadaSync
         }
 
 
-        private void m_projectButton_Click(object sender, EventArgs e)
+        private void testSqlConnectionButton_Click(object sender, EventArgs e)
         {
             // Only checks that the SQL connection string can be opened; an exception here is not
             // caught.
@@ -170,7 +170,7 @@ namespace Selrevik.Sage50CanadaSync
             cn.Close();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void sdkPosterButton_Click(object sender, EventArgs e)
         {
             sDKPosterForm = new SDKPosterForm();
             sDKPosterForm.ShowDialog();
