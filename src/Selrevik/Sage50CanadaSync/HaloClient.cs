@@ -737,20 +737,20 @@ namespace Selrevik.Sage50CanadaSync
             {
                 try
                 {
-                    Item items = new Item();
+                    Item item = new Item();
                     // A null itemID builds the path "item/".
                     var response = await client.GetAsync("item/"+itemID);
                     if (response.IsSuccessStatusCode)
                     {
-                        items = (Item)JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync(), typeof(Item));
+                        item = (Item)JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync(), typeof(Item));
                     }
                     else
                     {
                         string error = $"GetItems error ({(int)response.StatusCode} {response.ReasonPhrase}): {await response.Content.ReadAsStringAsync()}";
                         Utility.WriteLog(error);
-                        items = new Item { _warning = error };
+                        item = new Item { _warning = error };
                     }
-                    return items;
+                    return item;
                 }
                 catch (Exception ex)
                 {

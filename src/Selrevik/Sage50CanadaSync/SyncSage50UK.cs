@@ -460,7 +460,7 @@ namespace Selrevik.Sage50CanadaSync
             // Returns an empty string when the Halo client is missing, has an empty accounts ID,
             // or has no Sage match. Note that the account reference is returned, not the customer
             // name.
-            string sageCustomerName = "";
+            string sageAccountRef = "";
 
             // first get the halo customer record we are checking with
             Area client = await new HaloClient(Utility.haloInstance).GetOneClient(customer_id);
@@ -472,11 +472,11 @@ namespace Selrevik.Sage50CanadaSync
                 // Find searches on the ACCOUNT_REF value set just above.
                 if (oSalesRecord.Find(false))
                 {
-                    sageCustomerName = oSalesRecord.Fields.Item("ACCOUNT_REF").Value;
+                    sageAccountRef = oSalesRecord.Fields.Item("ACCOUNT_REF").Value;
                     Utility.WriteLog("Customer found in Sage - " + client.name);
                 }
             }
-            return sageCustomerName;
+            return sageAccountRef;
 
 
         }
